@@ -1,0 +1,5 @@
+using Microsoft.Expression.Encoder;
+
+namespace PresentationPlugin
+{
+}
