@@ -12,9 +12,6 @@ using System.Windows;
 using System.Windows.Data;
 using Microsoft.Expression.Encoder;
 using Microsoft.Expression.Encoder.Plugins;
-using Microsoft.Expression.Encoder.Live;
-using Microsoft.Expression.Encoder.Profiles;
-using Microsoft.Expression.Encoder.Controls.WPF;
 
 namespace PresentationPlugin
 {
