@@ -1428,7 +1428,7 @@ namespace PresentationPlugin
 		{
 			// Each slide's command is removed in its own undo group. The slide then leaves its
 			// section's list and returns to the available list.
-			IEnumerable<Slide> sls = SelectedSlides.SelectedItems.Cast<Slide>().Select(i => i);
+			IEnumerable<Slide> sls = SelectedSlides.SelectedItems.Cast<Slide>().ToList();
 			foreach (Slide slide in sls)
 			{
 				// Remove it from the clip's script commands
