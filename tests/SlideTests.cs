@@ -8,17 +8,12 @@ public class SlideTests
 	[Fact]
 	public void SlideFromMediaFileCarriesFileNameIntoItsCommand()
 	{
-		string folder = Directory.CreateTempSubdirectory().FullName;
-		FileInfo file = new FileInfo(Path.Combine(folder, "slide 001.png"));
-		File.WriteAllText(file.FullName, "");
-
-		Slide slide = new Slide(file) { Type = SlideTypes.Slide, Time = TimeSpan.FromSeconds(80) };
+		Slide slide = new Slide(new FileInfo(Path.Combine("media", "slide 001.png"))) { Type = SlideTypes.Slide, Time = TimeSpan.FromSeconds(80) };
 		ScriptCommandWrapper command = new ScriptCommandWrapper(slide.Time, slide.Type.ToString(), slide.MediaShortName);
 
 		Assert.Equal("slide 001.png", slide.MediaShortName);
 		Assert.Equal("slide 001.png", command.ScriptCommand.Command);
 		Assert.Equal("Slide", command.ScriptCommand.Type);
-		Directory.Delete(folder, true);
 	}
 
 	[Fact]
