@@ -495,8 +495,8 @@ namespace PresentationPlugin
 						// Delete the slide/demo from the list of available slides, add it to the SelectedSlides list, and apply the proper attributes
 						Slide s = availableSlides[j];
 
-						attrib = slide.Attribute("startTime");
-						if (attrib != null) s.Time = TimeSpan.Parse(attrib.Value);
+						var startTime = slide.Attribute("startTime");
+						if (startTime != null) s.Time = TimeSpan.Parse(startTime.Value);
 						s.Section = section;
 
 						#region "Add a new slide/demo script command"
