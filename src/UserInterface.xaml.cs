@@ -806,8 +806,10 @@ namespace PresentationPlugin
 					int scSize = m_plugin.PublishingHost.CurrentSelection[0].ScriptCommands.Count;
 					if (scSize > 0)
 					{
-						m_plugin.PublishingHost.CreateUndoGroup("Remove all script commands");
-						m_plugin.PublishingHost.CurrentSelection[0].ScriptCommands.Clear();
+						using (m_plugin.PublishingHost.CreateUndoGroup("Remove all script commands"))
+						{
+							m_plugin.PublishingHost.CurrentSelection[0].ScriptCommands.Clear();
+						}
 					}
 
 					#endregion
