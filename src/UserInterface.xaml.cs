@@ -820,15 +820,14 @@ namespace PresentationPlugin
 					Stream file = ofd.OpenFile();
 					
 					XDocument xml;
-					// The XmlReader is disposed at the end of the using block; the file stream is
-					// closed right after it.
+					// The file stream and the XmlReader are disposed at the end of the using blocks,
+					// also when the XML is malformed.
+					using (file)
 					using (XmlReader r = XmlReader.Create(new StreamReader(file)))
 					{
 						xml = XDocument.Load(r);
 					}
 
-					file.Close();
-					file.Dispose();
 					LoadTOC(xml, true);
 
 					string hr = "\r\nImportedTOCItems:\r\n";
