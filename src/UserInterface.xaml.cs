@@ -1586,15 +1586,16 @@ namespace PresentationPlugin
 		}
 
 		/// <summary>
-		/// Keeps showing the folder dialog until a media folder path is set. It then disables
-		/// Insert Slide and opens the Slides window with this control.
+		/// Shows the folder dialog when no media folder path is set, and stops if none is chosen.
+		/// It then disables Insert Slide and opens the Slides window with this control.
 		/// </summary>
 		private void AddSlide_Click_1(object sender, RoutedEventArgs e)
 		{
-			while (string.IsNullOrEmpty(Configurations.MediaFolderPath))
+			if (string.IsNullOrEmpty(Configurations.MediaFolderPath))
 			{
 				// We need a valid Media Folder in order to properly add slides/demos from ppt
 				btnMediaBrowse_Click(sender, e);
+				if (string.IsNullOrEmpty(Configurations.MediaFolderPath)) return;
 			}
 
 			InsertSlide.IsEnabled = false;
