@@ -384,7 +384,11 @@ namespace PresentationPlugin
 				// to itself when unsubscribing.
 				TreeViewItem parentItem = parent.TOCItem;
 				s.Parent = parent;
-				if (parentItem.IsExpanded)
+				if (parentItem == null)
+				{
+					// The parent's own container is not generated yet, so TOCItem stays null.
+				}
+				else if (parentItem.IsExpanded)
 				{
 					TreeViewItem temp = parentItem.ItemContainerGenerator.ContainerFromItem(s) as TreeViewItem;
 					s.TOCItem = temp;
@@ -584,7 +588,7 @@ namespace PresentationPlugin
 				Section section = tmc.Container as Section;
 				
 				// Selecting the tree item also moves the playhead through TOC_SelectedItemChanged.
-				section.TOCItem.IsSelected = true;
+				if (section.TOCItem != null) section.TOCItem.IsSelected = true;
 
 				if (e.PropertyName == "Command")
 				{
@@ -991,7 +995,11 @@ namespace PresentationPlugin
 				// expanding it triggers generation, and a self-removing handler selects the new
 				// item once containers exist.
 				TreeViewItem parentItem = currentSection.TOCItem;
-				if (parentItem.IsExpanded)
+				if (parentItem == null)
+				{
+					// An imported section may have no TOCItem; the new one then has none either.
+				}
+				else if (parentItem.IsExpanded)
 				{
 					TreeViewItem newTreeItem = parentItem.ItemContainerGenerator.ContainerFromItem(newSection) as TreeViewItem;
 					newTreeItem.IsSelected = true;
