@@ -699,7 +699,7 @@ namespace PresentationPlugin
 				// ContainerFromItem finds a row only when the ListView has generated one for this
 				// slide.
 				ListViewItem selectedSC = SelectedSlides.ItemContainerGenerator.ContainerFromItem(slide) as ListViewItem;
-				selectedSC.BringIntoView();
+				if (selectedSC != null) selectedSC.BringIntoView();
 
 				if (e.PropertyName == "Command")
 				{
