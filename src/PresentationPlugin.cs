@@ -14,14 +14,14 @@ namespace PresentationPlugin
 		#region fields
 
 		private UserInterface ui;
-		private foo dataModal;
+		private PresentationTemplateParameters dataModal;
 
 		#endregion
 
 		#region properties
 
 		/// <summary>
-		/// One foo, made on the first read.
+		/// One set of template parameters, made on the first read.
 		/// </summary>
 		public override TemplateParameterProperties DataModal
 		{
@@ -29,7 +29,7 @@ namespace PresentationPlugin
 			{
 				if (dataModal == null)
 				{
-					dataModal = new foo();
+					dataModal = new PresentationTemplateParameters();
 				}
 				return dataModal;
 			}
@@ -77,7 +77,7 @@ namespace PresentationPlugin
 	/// <summary>
 	/// The plug-in's template parameters: the saved outline, as Base64 of its ASCII TOC XML.
 	/// </summary>
-	public class foo : TemplateParameterProperties
+	public class PresentationTemplateParameters : TemplateParameterProperties
 	{
 		private string tableOfContents;
 

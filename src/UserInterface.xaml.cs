@@ -1509,7 +1509,7 @@ namespace PresentationPlugin
 			// are stored that way.
 			var data = Encoding.ASCII.GetBytes(tableOfCotents);
 			var datab64 = Convert.ToBase64String(data);
-			((foo)m_plugin.DataModal).TableOfContents = datab64;
+			((PresentationTemplateParameters)m_plugin.DataModal).TableOfContents = datab64;
 		}
 
 		#region "Selecting and Deselecting Logic"
