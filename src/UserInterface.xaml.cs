@@ -1585,7 +1585,7 @@ namespace PresentationPlugin
 		}
 
 		/// <summary>
-		/// Turns the Insert Slide button back on; AddSlide_Click_1 turns it off when it opens the
+		/// Turns the Insert Slide button back on; InsertSlide_Click turns it off when it opens the
 		/// Slides window.
 		/// </summary>
 		public void enableInsert()
@@ -1597,7 +1597,7 @@ namespace PresentationPlugin
 		/// Shows the folder dialog when no media folder path is set, and stops if none is chosen.
 		/// It then disables Insert Slide and opens the Slides window with this control.
 		/// </summary>
-		private void AddSlide_Click_1(object sender, RoutedEventArgs e)
+		private void InsertSlide_Click(object sender, RoutedEventArgs e)
 		{
 			if (string.IsNullOrEmpty(Configurations.MediaFolderPath))
 			{
@@ -1607,8 +1607,8 @@ namespace PresentationPlugin
 			}
 
 			InsertSlide.IsEnabled = false;
-			Slides presentation = new Slides(this);
-			presentation.Show();
+			Slides slidesWindow = new Slides(this);
+			slidesWindow.Show();
 		}
 		#endregion
 	}
