@@ -175,7 +175,7 @@ namespace PresentationPlugin
 			this.Loaded += new RoutedEventHandler(Page_Loaded);
 		}
 
-		#region "Auxior Routines"
+		#region "Auxiliary Routines"
 
 		private void WriteToLog(string s)
 		{
@@ -741,7 +741,7 @@ namespace PresentationPlugin
 								}
 							}
 
-							// Move the slide down in the slides listing if it's now occurring my than the next slide
+							// Move the slide down in the slides listing if it now occurs later than the next slide
 							if (slide.Section.HasSlides)
 							{
 								// Reorders by one position only. For example, slides at 10, 20 and
@@ -770,7 +770,7 @@ namespace PresentationPlugin
 								slide.Time = ts;
 							}
 
-							// Move the slide up in the slides listing if it's now occurring earlier that the previous slide
+							// Move the slide up in the slides listing if it now occurs earlier than the previous slide
 							if (slide.Section.HasSlides)
 							{
 								int index = slide.Section.Slides.IndexOf(slide);
@@ -1504,10 +1504,10 @@ namespace PresentationPlugin
 		/// </summary>
 		private void jamespersist_Click(object sender, RoutedEventArgs e)
 		{
-			var tableOfCotents = m_plugin.GenerateTocXml();
+			var tableOfContents = m_plugin.GenerateTocXml();
 			// Encoding.ASCII replaces every character outside ASCII with '?', so accented titles
 			// are stored that way.
-			var data = Encoding.ASCII.GetBytes(tableOfCotents);
+			var data = Encoding.ASCII.GetBytes(tableOfContents);
 			var datab64 = Convert.ToBase64String(data);
 			((PresentationTemplateParameters)m_plugin.DataModal).TableOfContents = datab64;
 		}
