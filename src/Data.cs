@@ -139,9 +139,7 @@ namespace PresentationPlugin
                // Keeps the last backslash-separated segment: "C:\media\clips" gives "clips", while
                // a path ending in a backslash, or an empty path, gives "".
                string[] folders = MediaFolderPath.Split('\\');
-               string temp = "";
-               temp = folders[folders.Length - 1];
-               return temp;
+               return folders[folders.Length - 1];
             }
         }
         
@@ -162,9 +160,7 @@ namespace PresentationPlugin
                 // Uses the same last-segment rule as MediaFolder, so "C:\img\logo.png" gives
                 // "logo.png".
                 string[] folders = LogoSource.Split('\\');
-                string temp = "";
-                temp = folders[folders.Length - 1];
-                return temp;
+                return folders[folders.Length - 1];
             }
         }
 

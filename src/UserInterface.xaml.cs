@@ -169,8 +169,7 @@ namespace PresentationPlugin
 		public UserInterface(IPluginHost host, PresentationPlugin plugin)
 		{
 			m_plugin = plugin;
-			Config initConfig = new Config(this, m_plugin);
-			Configurations = initConfig;
+			Configurations = new Config(this, m_plugin);
 			InitializeComponent();
 			this.Loaded += new RoutedEventHandler(Page_Loaded);
 		}
@@ -189,15 +188,13 @@ namespace PresentationPlugin
 		/// </summary>
 		public TimeSpan TimeSpanFromSeconds(double seconds)
 		{
-			TimeSpan newTS = new TimeSpan(
+			return new TimeSpan(
 
 				(int)(seconds / 86400),
 				(int)(seconds / 3600) % 24,
 				(int)(seconds / 60) % 60,
 				(int)(seconds) % 60,
 				(int)(seconds * 1000) % 1000);
-
-			return newTS;
 		}
 
 		#endregion
@@ -334,7 +331,7 @@ namespace PresentationPlugin
 			AllTOCItems.Clear();
 			// If the root element is not "sections", Element returns null and the following call
 			// throws a NullReferenceException.
-			IEnumerable<XElement> sections = doc.Element("sections").Elements("section").Select(i => i);
+			IEnumerable<XElement> sections = doc.Element("sections").Elements("section");
 			foreach (var section in sections)
 			{
 				LoadSection(section, topLvlTOCItems, null, createScriptCommands);
@@ -372,8 +369,7 @@ namespace PresentationPlugin
 			// a container yet, and TOCItem then stays null.
 			if (parent == null)
 			{
-				TreeViewItem temp = this.TOC.ItemContainerGenerator.ContainerFromItem(s) as TreeViewItem;
-				s.TOCItem = temp;
+				s.TOCItem = this.TOC.ItemContainerGenerator.ContainerFromItem(s) as TreeViewItem;
 			}
 			else
 			{
@@ -390,8 +386,7 @@ namespace PresentationPlugin
 				}
 				else if (parentItem.IsExpanded)
 				{
-					TreeViewItem temp = parentItem.ItemContainerGenerator.ContainerFromItem(s) as TreeViewItem;
-					s.TOCItem = temp;
+					s.TOCItem = parentItem.ItemContainerGenerator.ContainerFromItem(s) as TreeViewItem;
 				}
 				else
 				{
@@ -404,8 +399,7 @@ namespace PresentationPlugin
 						{
 							if (parentItem.ItemContainerGenerator.Status == GeneratorStatus.ContainersGenerated)
 							{
-								TreeViewItem temp = parentItem.ItemContainerGenerator.ContainerFromItem(s) as TreeViewItem;
-								s.TOCItem = temp;
+								s.TOCItem = parentItem.ItemContainerGenerator.ContainerFromItem(s) as TreeViewItem;
 								parentItem.ItemContainerGenerator.StatusChanged -= generatorStatusChanged;
 							}
 						};
@@ -445,11 +439,10 @@ namespace PresentationPlugin
 			XElement slides = section.Element("slides");
 			if (slides != null)
 			{
-				IEnumerable<XElement> sectionSlides = slides.Elements("slide").Select(i => i);
+				IEnumerable<XElement> sectionSlides = slides.Elements("slide");
 				foreach (var slide in sectionSlides)
 				{
-					XElement el = slide;
-					LoadSlides(el, s, createScriptCommands);
+					LoadSlides(slide, s, createScriptCommands);
 				}
 			}
 
@@ -460,11 +453,10 @@ namespace PresentationPlugin
 			XElement subSections = section.Element("subsections");
 			if (subSections != null)
 			{
-				IEnumerable<XElement> subs = subSections.Elements("section").Select(i => i);
+				IEnumerable<XElement> subs = subSections.Elements("section");
 				foreach (var sub in subs)
 				{
-					XElement el = sub;
-					LoadSection(el, s.SubSections, s, createScriptCommands);
+					LoadSection(sub, s.SubSections, s, createScriptCommands);
 				}
 			}
 
@@ -1203,11 +1195,10 @@ namespace PresentationPlugin
 
 			if (Slides.Count() > 0)
 			{
-				var sl = from item in Slides select item;
 				// Copies the sequence into a list so that removing slides from AvailableSlides in
 				// the loop does not disturb the items being enumerated.
 				List<Slide> sd = new List<Slide>();
-				foreach (Slide item in sl)
+				foreach (Slide item in Slides)
 				{
 					sd.Add(item);
 				}
@@ -1334,7 +1325,7 @@ namespace PresentationPlugin
 			{
 				// The selection is copied because removing each slide from AvailableSlides also
 				// removes it from SelectedItems.
-				IEnumerable<Slide> sls = lbAvailableSlides.SelectedItems.Cast<Slide>().Select(i => i);
+				IEnumerable<Slide> sls = lbAvailableSlides.SelectedItems.Cast<Slide>();
 				List<Slide> sd = new List<Slide>();
 				foreach (Slide item in sls)
 				{
