@@ -1,5 +1,0 @@
-using Microsoft.Expression.Encoder;
-
-namespace PresentationPlugin
-{
-}
