@@ -847,7 +847,7 @@ namespace PresentationPlugin
 		{
 			AvailableSlides.Clear();
 
-			Slide tmp = null;
+			Slide slide = null;
 			DirectoryInfo di = new DirectoryInfo(Configurations.MediaFolderPath);
 			foreach (FileInfo fi in di.GetFiles())
 			{
@@ -859,14 +859,14 @@ namespace PresentationPlugin
 					case "jpeg":
 					case "jpg":
 					case "png":
-						tmp = new Slide(fi);
-						tmp.Type = SlideTypes.Slide;
-						AvailableSlides.Add(tmp);
+						slide = new Slide(fi);
+						slide.Type = SlideTypes.Slide;
+						AvailableSlides.Add(slide);
 						break;
 					case "wmv":
-						tmp = new Slide(fi);
-						tmp.Type = SlideTypes.Demo;
-						AvailableSlides.Add(tmp);
+						slide = new Slide(fi);
+						slide.Type = SlideTypes.Demo;
+						AvailableSlides.Add(slide);
 						break;
 				}
 			}
@@ -1030,24 +1030,24 @@ namespace PresentationPlugin
 		/// </summary>
 		private void Remove_Click(object sender, RoutedEventArgs e)
 		{
-			Section tmp = (Section)TOC.SelectedItem;
+			Section section = (Section)TOC.SelectedItem;
 
-			if (m_plugin.PublishingHost.CurrentSelection[0] != null && tmp != null && tmp != TopLvlTOCItems[0])
+			if (m_plugin.PublishingHost.CurrentSelection[0] != null && section != null && section != TopLvlTOCItems[0])
 			{
 				#region "Remove any sub markers and the selected marker"
 
 				// First let's remove it from the proper list of toc items.... TopLvl or Subsections
-				if (tmp.Parent == null)
+				if (section.Parent == null)
 				{
-					TopLvlTOCItems.Remove(tmp);
+					TopLvlTOCItems.Remove(section);
 				}
 				else
 				{
-					tmp.Parent.SubSections.Remove(tmp);
+					section.Parent.SubSections.Remove(section);
 				}
 
 				// Now mark everything with a greater nestinglevel and greater index for deletion
-				int startPos = tmp.TreeViewIndex;
+				int startPos = section.TreeViewIndex;
 				// Descendants form the contiguous run after the section whose NestingLevel is
 				// greater. For example, with levels 1, 2, 2, 1 at indexes 3 to 6, removing index 3
 				// gives endPos 6 and deletes 3 items, and the item at index 6 gets TreeViewIndex
@@ -1056,7 +1056,7 @@ namespace PresentationPlugin
 				for (; endPos < AllTOCItems.Count; endPos++)
 				{
 					// when we hit an item with the same or lesser nesting level, we can stop and delete all the ones we found
-					if (AllTOCItems[endPos].NestingLevel <= tmp.NestingLevel)
+					if (AllTOCItems[endPos].NestingLevel <= section.NestingLevel)
 					{
 						break;
 					}
@@ -1142,7 +1142,7 @@ namespace PresentationPlugin
 		{
 			AvailableSlides.Clear();
 
-			Slide tmp = null;
+			Slide slide = null;
 			DirectoryInfo di = new DirectoryInfo(Configurations.MediaFolderPath);
 			foreach (FileInfo fi in di.GetFiles())
 			{
@@ -1154,14 +1154,14 @@ namespace PresentationPlugin
 					case "jpeg":
 					case "jpg":
 					case "png":
-						tmp = new Slide(fi);
-						tmp.Type = SlideTypes.Slide;
-						AvailableSlides.Add(tmp);
+						slide = new Slide(fi);
+						slide.Type = SlideTypes.Slide;
+						AvailableSlides.Add(slide);
 						break;
 					case "wmv":
-						tmp = new Slide(fi);
-						tmp.Type = SlideTypes.Demo;
-						AvailableSlides.Add(tmp);
+						slide = new Slide(fi);
+						slide.Type = SlideTypes.Demo;
+						AvailableSlides.Add(slide);
 						break;
 				}
 			}
@@ -1210,16 +1210,16 @@ namespace PresentationPlugin
 				// when the section has none.
 				double distanceLeft;
 				double increment;
-				TimeSpan temp;
+				TimeSpan slideTime;
 				if (currentTOCItem.HasSlides)
 				{
 					if (sd.Count > 1)
 					{
-						temp = currentTOCItem.Slides[currentTOCItem.Slides.Count - 1].Time;
+						slideTime = currentTOCItem.Slides[currentTOCItem.Slides.Count - 1].Time;
 					}
 					else
 					{
-						temp = new TimeSpan(
+						slideTime = new TimeSpan(
 							m_plugin.PublishingHost.CurrentPlayHeadPosition.Days,
 							m_plugin.PublishingHost.CurrentPlayHeadPosition.Hours,
 							m_plugin.PublishingHost.CurrentPlayHeadPosition.Minutes,
@@ -1230,7 +1230,7 @@ namespace PresentationPlugin
 				}
 				else
 				{
-					temp = currentTOCItem.Time;
+					slideTime = currentTOCItem.Time;
 				}
 
 				// Before another section, the gap up to the next section in flat order is split
@@ -1238,13 +1238,13 @@ namespace PresentationPlugin
 				// new slides give 60/3 = 20, so slides land at 60 and 80 s.
 				if (currentTOCItem != AllTOCItems[AllTOCItems.Count - 1])
 				{
-					distanceLeft = (AllTOCItems[currentTOCItem.TreeViewIndex + 1].Time.TotalSeconds - temp.TotalSeconds);
+					distanceLeft = (AllTOCItems[currentTOCItem.TreeViewIndex + 1].Time.TotalSeconds - slideTime.TotalSeconds);
 					increment = distanceLeft / (sd.Count + 1);
 				}
 				else
 				{
 					// Make sure there are enough spare seconds in the media file to add some slides
-					distanceLeft = m_plugin.PublishingHost.CurrentSelection[0].FileDuration.TotalSeconds - temp.TotalSeconds;
+					distanceLeft = m_plugin.PublishingHost.CurrentSelection[0].FileDuration.TotalSeconds - slideTime.TotalSeconds;
 					// In the last section, the step is 10 s unless less than 10 s per slide
 					// remains. For example, start 100 s, 3 slides, duration 200 s gives 100, 110,
 					// 120; with duration 120 s the step is 20/4 = 5, giving 100, 105, 110.
@@ -1279,7 +1279,7 @@ namespace PresentationPlugin
 				{
 					if (sd.Count > 1)
 					{
-						temp = TimeSpanFromSeconds(temp.TotalSeconds + increment);
+						slideTime = TimeSpanFromSeconds(slideTime.TotalSeconds + increment);
 					}
 				}
 
@@ -1287,7 +1287,7 @@ namespace PresentationPlugin
 				{
 					#region "Reset slide start time, assign it to the current toc item, add it to the TOC, create a new regular script command, wrap it, and add it to the script commands"
 
-					slide.Time = temp;
+					slide.Time = slideTime;
 					slide.Section = currentTOCItem;
 					currentTOCItem.Slides.Add(slide);
 					ScriptCommandWrapper tswc = new ScriptCommandWrapper(slide.Time, slide.Type.ToString(), slide.MediaShortName);
@@ -1303,7 +1303,7 @@ namespace PresentationPlugin
 
 					AvailableSlides.Remove(slide);
 
-					temp = TimeSpanFromSeconds(temp.TotalSeconds + increment);
+					slideTime = TimeSpanFromSeconds(slideTime.TotalSeconds + increment);
 					#endregion
 				}
 
@@ -1336,33 +1336,33 @@ namespace PresentationPlugin
 
 				double distanceLeft;
 				double increment;
-				TimeSpan temp;
+				TimeSpan slideTime;
 				if (currentTOCItem.HasSlides)
 				{
 					if (sd.Count > 1)
 					{
-						temp = currentTOCItem.Slides[currentTOCItem.Slides.Count - 1].Time;
+						slideTime = currentTOCItem.Slides[currentTOCItem.Slides.Count - 1].Time;
 					}
 					else
 					{
-						temp = m_plugin.PublishingHost.CurrentPlayHeadPosition;
+						slideTime = m_plugin.PublishingHost.CurrentPlayHeadPosition;
 					}
 				}
 				else
 				{
-					temp = currentTOCItem.Time;
+					slideTime = currentTOCItem.Time;
 				}
 
 				if (currentTOCItem != AllTOCItems[AllTOCItems.Count - 1])
 				{
-					distanceLeft = (AllTOCItems[currentTOCItem.TreeViewIndex + 1].Time.TotalSeconds - temp.TotalSeconds);
+					distanceLeft = (AllTOCItems[currentTOCItem.TreeViewIndex + 1].Time.TotalSeconds - slideTime.TotalSeconds);
 					increment = distanceLeft / (sd.Count + 1);
 
 				}
 				else
 				{
 					// Make sure there are enough spare seconds in the media file to add some slides
-					distanceLeft = m_plugin.PublishingHost.CurrentSelection[0].FileDuration.TotalSeconds - temp.TotalSeconds;
+					distanceLeft = m_plugin.PublishingHost.CurrentSelection[0].FileDuration.TotalSeconds - slideTime.TotalSeconds;
 					if ((int)distanceLeft < (sd.Count * 10))
 					{
 						increment = distanceLeft / (sd.Count + 1);
@@ -1390,7 +1390,7 @@ namespace PresentationPlugin
 				{
 					if (sd.Count > 1)
 					{
-						temp = TimeSpanFromSeconds(temp.TotalSeconds + increment);
+						slideTime = TimeSpanFromSeconds(slideTime.TotalSeconds + increment);
 					}
 				}
 
@@ -1398,7 +1398,7 @@ namespace PresentationPlugin
 				{
 					#region "Reset slide start time, assign it to the current toc item, add it to the TOC, create a new regular script command, wrap it, and add it to the script commands"
 
-					slide.Time = temp;
+					slide.Time = slideTime;
 					slide.Section = currentTOCItem;
 					currentTOCItem.Slides.Add(slide);
 					ScriptCommandWrapper tswc = new ScriptCommandWrapper(slide.Time, slide.Type.ToString(), slide.MediaShortName);
@@ -1414,7 +1414,7 @@ namespace PresentationPlugin
 
 					AvailableSlides.Remove(slide);
 
-					temp = TimeSpanFromSeconds(temp.TotalSeconds + increment);
+					slideTime = TimeSpanFromSeconds(slideTime.TotalSeconds + increment);
 
 					#endregion
 				}
